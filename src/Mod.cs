@@ -183,6 +183,7 @@ public sealed class Mod : BaseUnityPlugin
 		StiffCamera = base.Config.Bind("General", StiffKey, false, new ConfigDescription("Toggles Stiff Camera Mode. The stiff camera follows the player without smooth movement"));
 		IgnoreCollision = base.Config.Bind("General", IgnoreCollisionKey, false, new ConfigDescription("Toggles whether the camera collides with the environment"));
 		RenderDistance = base.Config.Bind("General", RenderDistanceKey, 1000f, new ConfigDescription("Directly control the render distance", new BepInEx.Configuration.AcceptableValueRange<float>(0f, 8000f)));
+		RenderDistance.SettingChanged += SettingChanged;
 		HeightScrollModifier = base.Config.Bind("General", HeightScrollKey, KeyCode.LeftShift, new ConfigDescription("The key to hold in order to change height while scrolling"));
 		HorizontalModifier = base.Config.Bind("General", HorizKey, KeyCode.LeftControl, new ConfigDescription("The key to hold in order to change horizontal offset while scrolling"));
 		IncreaseModifier = base.Config.Bind("General", IncreaseModifierKey, KeyCode.RightBracket, new ConfigDescription("The key to increase strength of sensitivity"));

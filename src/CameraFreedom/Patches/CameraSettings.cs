@@ -13,7 +13,7 @@ internal static class RaceModelEquipDisplay__Apply_EquipmentVisualDisplay
         // Exit if player does not exist
         if (Player._mainPlayer == null) return;
 
-        if (Player._mainPlayer._currentGameCondition != GameCondition.InGame) return;
+        if (Player._mainPlayer._currentGameCondition != GameCondition.IN_GAME) return;
 
         if (__instance._player == Player._mainPlayer)
         {
