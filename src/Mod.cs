@@ -24,7 +24,7 @@ public sealed class Mod : BaseUnityPlugin
 
 	private const string modVersion = "3.2.3";
 
-	private static readonly Harmony harmony = new Harmony("ATLYSS.CameraFreedom");
+	private static readonly Harmony harmony = new Harmony(modGUID);
 
 	public static string HeightScrollKey = "Height Modifier";
 

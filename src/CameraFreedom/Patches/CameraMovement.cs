@@ -16,7 +16,7 @@ internal static class PlayerMove__Handle_MovementControl
     [HarmonyPostfix]
     internal static void FirstPersonAdjustments(PlayerMove __instance)
     {
-        if (!(!__instance._player._inChat && !__instance._player._bufferingStatus && !__instance._pTargeting._targetedEntity && !__instance._player._pProfession._isProfessionAction && __instance._movementLockType == 0 && !__instance._lockControl) || TabMenu._current._isOpen)
+        if (!(!__instance._player._inChat && !__instance._player._bufferingStatus && !__instance._pTargeting._targetedEntity && !__instance._player._pProfession._isProfessionAction && __instance._movementLockType == MovementLockType.FREE && !__instance._lockControl) || TabMenu._current._isOpen)
         {
             return;
         }
