@@ -24,8 +24,8 @@ internal static class PlayerMove__Handle_MovementControl
         //See PlayerMove.Handle_MovementControl for reference code
         if (__instance._currentMovementAction != MovementAction.Falling || __instance._currentMovementAction != MovementAction.KnockBack)
         {
-            float num = 1f;
-            if (Mod.Instance.heightScale < 1f) num = Mod.Instance.heightScale;
+            float heightScale = 1f;
+            if (Mod.Instance.heightScale < 1f) heightScale = Mod.Instance.heightScale;
 
             if (!InputControlManager.current.isLockDirectionToggled)
             {
@@ -42,7 +42,7 @@ internal static class PlayerMove__Handle_MovementControl
                 __instance._strafeToggle = true;
             }
 
-            if (CameraCollision._current.maxDistance <= 1.2f * num && !Mod.Instance.FreeCamera) __instance._strafeToggle = true;
+            if (CameraCollision._current.maxDistance <= 1.2f * heightScale && !Mod.Instance.FreeCamera) __instance._strafeToggle = true;
             else if (!__instance._strafeToggle)
                 __instance.transform.rotation = Mod.Instance.prevRotation;
 
@@ -65,8 +65,8 @@ internal static class PlayerMove__Handle_MovementControl
                 }
             }
 
-            bool flag = SettingsManager._current._inputStrafeWhileMoveAttack.isOn && (InputControlManager.current._horiz_input != 0.0 || InputControlManager.current._vert_input != 0.0);
-            if ((__instance._player._currentPlayerAction == PlayerAction.Attacking || __instance._pCombat._isChargingWeapon) && flag)
+            bool moveAttackStrafe = SettingsManager._current._inputStrafeWhileMoveAttack.isOn && (InputControlManager.current._horiz_input != 0.0 || InputControlManager.current._vert_input != 0.0);
+            if ((__instance._player._currentPlayerAction == PlayerAction.Attacking || __instance._pCombat._isChargingWeapon) && moveAttackStrafe)
             {
                 __instance._strafeToggle = true;
             }
