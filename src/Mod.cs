@@ -274,7 +274,7 @@ public sealed class Mod : BaseUnityPlugin
 
     private void SettingChanged(object sender, System.EventArgs e)
     {
-	    if (e is not SettingChangedEventArgs eventArgs)
+	    if (e is not SettingChangedEventArgs)
 		    return;
 
 	    if (sender == RenderDistance)
